@@ -67,13 +67,13 @@ namespace MisaRen {
 		public class Id {
 			
 			// aapt resource value: 0x7f070016
-			public const int ButtonAA = 2131099670;
+			public const int buttonAA = 2131099670;
 			
 			// aapt resource value: 0x7f070014
-			public const int ButtonAP = 2131099668;
+			public const int buttonAP = 2131099668;
 			
 			// aapt resource value: 0x7f070012
-			public const int ButtonAU = 2131099666;
+			public const int buttonAU = 2131099666;
 			
 			// aapt resource value: 0x7f070038
 			public const int ButtonAuftragsBeginn = 2131099704;
@@ -82,22 +82,22 @@ namespace MisaRen {
 			public const int ButtonAuftragsEnde = 2131099705;
 			
 			// aapt resource value: 0x7f07002d
-			public const int ButtonBarcode = 2131099693;
+			public const int buttonBarcode = 2131099693;
 			
 			// aapt resource value: 0x7f07000c
-			public const int ButtonCancel = 2131099660;
+			public const int buttonCancel = 2131099660;
 			
 			// aapt resource value: 0x7f070031
-			public const int ButtonDateiverwaltung = 2131099697;
+			public const int buttonDateiverwaltung = 2131099697;
 			
 			// aapt resource value: 0x7f07001a
-			public const int ButtonDatum = 2131099674;
+			public const int buttonDatum = 2131099674;
 			
 			// aapt resource value: 0x7f070034
-			public const int ButtonEinstellungenBearbeiten = 2131099700;
+			public const int buttonEinstellungenBearbeiten = 2131099700;
 			
 			// aapt resource value: 0x7f070033
-			public const int ButtonErfassungsdatenUebertragen = 2131099699;
+			public const int buttonErfassungsdatenUebertragen = 2131099699;
 			
 			// aapt resource value: 0x7f07003b
 			public const int ButtonGeht = 2131099707;
@@ -106,13 +106,13 @@ namespace MisaRen {
 			public const int ButtonKommt = 2131099706;
 			
 			// aapt resource value: 0x7f07000e
-			public const int ButtonMA = 2131099662;
+			public const int buttonMA = 2131099662;
 			
 			// aapt resource value: 0x7f070024
-			public const int ButtonMinuten = 2131099684;
+			public const int buttonMinuten = 2131099684;
 			
 			// aapt resource value: 0x7f07000b
-			public const int ButtonOK = 2131099659;
+			public const int buttonOK = 2131099659;
 			
 			// aapt resource value: 0x7f07003e
 			public const int ButtonPauseBeginn = 2131099710;
@@ -121,34 +121,34 @@ namespace MisaRen {
 			public const int ButtonPauseEnde = 2131099711;
 			
 			// aapt resource value: 0x7f070020
-			public const int ButtonPauseStunden = 2131099680;
+			public const int buttonPauseStunden = 2131099680;
 			
 			// aapt resource value: 0x7f070043
 			public const int ButtonServiceUndSetup = 2131099715;
 			
 			// aapt resource value: 0x7f07002c
-			public const int ButtonSpeichern = 2131099692;
+			public const int buttonspeichern = 2131099692;
 			
 			// aapt resource value: 0x7f070032
-			public const int ButtonStammdatenUebertragen = 2131099698;
+			public const int buttonStammdatenUebertragen = 2131099698;
 			
 			// aapt resource value: 0x7f070042
 			public const int ButtonStempelListeAnzeigen = 2131099714;
 			
 			// aapt resource value: 0x7f070022
-			public const int ButtonStunden = 2131099682;
+			public const int buttonStunden = 2131099682;
 			
 			// aapt resource value: 0x7f070040
 			public const int ButtonStundenErfassung = 2131099712;
 			
 			// aapt resource value: 0x7f070018
-			public const int ButtonText = 2131099672;
+			public const int buttonText = 2131099672;
 			
 			// aapt resource value: 0x7f07001c
-			public const int ButtonUhrzeitBeginn = 2131099676;
+			public const int buttonUhrzeitBeginn = 2131099676;
 			
 			// aapt resource value: 0x7f07001e
-			public const int ButtonUhrzeitEnde = 2131099678;
+			public const int buttonUhrzeitEnde = 2131099678;
 			
 			// aapt resource value: 0x7f07003c
 			public const int ButtonUnterbrechungBeginn = 2131099708;
@@ -157,28 +157,28 @@ namespace MisaRen {
 			public const int ButtonUnterbrechungEnde = 2131099709;
 			
 			// aapt resource value: 0x7f070026
-			public const int ButtonVorauswahlDlgDatum = 2131099686;
+			public const int buttonVorauswahlDlgArbeitsDatum = 2131099686;
 			
 			// aapt resource value: 0x7f07002a
-			public const int ButtonVorauswahlDlgStundenErfassung = 2131099690;
+			public const int buttonVorauswahlDlgStundenErfassung = 2131099690;
 			
 			// aapt resource value: 0x7f070028
-			public const int ButtonVorauswahlDlgSummeStunden = 2131099688;
+			public const int buttonVorauswahlDlgSummeStunden = 2131099688;
 			
 			// aapt resource value: 0x7f07002b
-			public const int ButtonVorauswahlDlgTagesuebersicht = 2131099691;
+			public const int buttonVorauswahlDlgTagesuebersicht = 2131099691;
 			
 			// aapt resource value: 0x7f070010
-			public const int ButtonVorgang = 2131099664;
+			public const int buttonvorgang = 2131099664;
 			
 			// aapt resource value: 0x7f070041
 			public const int ButtonWiederaufnahmeVorgang = 2131099713;
 			
 			// aapt resource value: 0x7f07000a
-			public const int DataGridView = 2131099658;
+			public const int gridView = 2131099658;
 			
 			// aapt resource value: 0x7f07000d
-			public const int LinearLayoutVertikal = 2131099661;
+			public const int fieldLayout = 2131099661;
 			
 			// aapt resource value: 0x7f070001
 			public const int buttonScanCustomView = 2131099649;
@@ -187,13 +187,13 @@ namespace MisaRen {
 			public const int buttonScanDefaultView = 2131099648;
 			
 			// aapt resource value: 0x7f070007
-			public const int buttonZxingFlash = 2131099655;
+			public const int buttonTorch = 2131099655;
 			
 			// aapt resource value: 0x7f070044
 			public const int contentFrame = 2131099716;
 			
 			// aapt resource value: 0x7f070027
-			public const int datepickerVorauswahlDlgDatum = 2131099687;
+			public const int datepickerVorauswahlDlgArbeitsDatum = 2131099687;
 			
 			// aapt resource value: 0x7f070017
 			public const int editTextAA = 2131099671;
@@ -238,7 +238,7 @@ namespace MisaRen {
 			public const int editTextVorgang = 2131099665;
 			
 			// aapt resource value: 0x7f070009
-			public const int horizontalScrollView1 = 2131099657;
+			public const int horScrollView = 2131099657;
 			
 			// aapt resource value: 0x7f070002
 			public const int linearLayout1 = 2131099650;
@@ -247,25 +247,25 @@ namespace MisaRen {
 			public const int linearLayout2 = 2131099653;
 			
 			// aapt resource value: 0x7f07002f
-			public const int textDataDir = 2131099695;
+			public const int textPDADir = 2131099695;
 			
 			// aapt resource value: 0x7f07002e
 			public const int textDeviceID = 2131099694;
 			
 			// aapt resource value: 0x7f070030
-			public const int textSyncDir = 2131099696;
+			public const int textSYNCDIR = 2131099696;
 			
 			// aapt resource value: 0x7f070004
 			public const int textView2 = 2131099652;
 			
 			// aapt resource value: 0x7f070006
-			public const int textViewFooter = 2131099654;
+			public const int textResult = 2131099654;
 			
 			// aapt resource value: 0x7f070003
-			public const int textViewHeader = 2131099651;
+			public const int textMessage = 2131099651;
 			
 			// aapt resource value: 0x7f070008
-			public const int txtZeileHinzufuegen = 2131099656;
+			public const int textNeuerDatensatz = 2131099656;
 			
 			// aapt resource value: 0x7f070036
 			public const int Text = 2131099702;
@@ -287,19 +287,19 @@ namespace MisaRen {
 			public const int BarcodeScan = 2130903040;
 			
 			// aapt resource value: 0x7f030001
-			public const int BarcodeScanCustom = 2130903041;
+			public const int barcodescan_layout = 2130903041;
 			
 			// aapt resource value: 0x7f030002
-			public const int FormDataGrid = 2130903042;
+			public const int datagrid_layout = 2130903042;
 			
 			// aapt resource value: 0x7f030003
-			public const int FormDataTableRecord = 2130903043;
+			public const int datatablerow_layout = 2130903043;
 			
 			// aapt resource value: 0x7f030004
-			public const int FormMapa = 2130903044;
+			public const int mapaactivity = 2130903044;
 			
 			// aapt resource value: 0x7f030005
-			public const int FormService = 2130903045;
+			public const int service_layout = 2130903045;
 			
 			// aapt resource value: 0x7f030006
 			public const int FormTagesuebersichtStunden = 2130903046;
@@ -389,6 +389,12 @@ namespace MisaRen {
 			// aapt resource value: 0x7f050001
 			public const int yes = 2130968577;
 			
+			// aapt resource value: 0x7f050015
+			public const int okay = 2130968597;
+			
+			// aapt resource value: 0x7f050016
+			public const int abbrechen = 2130968598;
+			
 			static String() {
 				Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -407,6 +413,9 @@ namespace MisaRen {
 			
 			// aapt resource value: 0x7f060001
 			public const int ImageButtonHoloValmetra = 2131034113;
+			
+			// aapt resource value: 0x7f060003
+			public const int Theme_pink = 2131034115;
 			
 			static Style() {
 				Android.Runtime.ResourceIdManager.UpdateIdValues();
