@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using AndroidStub;
 using Xunit;
 
@@ -74,9 +75,28 @@ namespace MisaRen.Tests
             return commands.Aggregate("", (screen, command) => Device.Execute(command));
         }
 
-        public string ExportText()
+        /// <summary>
+        /// The BDEProtokoll rows of the export file, none when there is no file.
+        /// </summary>
+        public XElement[] Protokoll()
         {
-            return File.ReadAllText(Export, System.Text.Encoding.GetEncoding("Windows-1252"));
+            return File.Exists(Export) ? XDocument.Load(Export).Root.Elements("BDEProtokoll").ToArray() : new XElement[0];
+        }
+
+        /// <summary>
+        /// Writes an export file, as earlier bookings left it.
+        /// </summary>
+        public void Erfassungsdaten(params string[] rows)
+        {
+            File.WriteAllText(Export, "<?xml version=\"1.0\" encoding=\"utf-8\"?><MisaRen>" + string.Concat(rows) + "</MisaRen>");
+        }
+
+        public static string Zeile(string table, params string[] feldWert)
+        {
+            string fields = "";
+            for (int i = 0; i < feldWert.Length; i += 2)
+                fields += "<" + feldWert[i] + ">" + feldWert[i + 1] + "</" + feldWert[i] + ">";
+            return "<" + table + ">" + fields + "</" + table + ">";
         }
     }
 }
