@@ -143,8 +143,9 @@ namespace MisaRen
 
             pdabase = ((MainApp)Application).m_PDABase;
 
-            // Mode 18 sums saved hours, so the stored booking data is loaded into memory first.
-            if (m_iModus == 18)
+            // Mode 18 sums saved hours and mode 8 takes the begin time from them, so the stored
+            // booking data is loaded into memory first.
+            if ((m_iModus == 8) || (m_iModus == 18))
             {
                 pdabase.ErfassungsdatenLesen();
             }
@@ -194,7 +195,7 @@ namespace MisaRen
             editTextMA = FindViewById<EditText>(Resource.Id.editTextMA);
             editTextMA.TextChanged += (object e, Android.Text.TextChangedEventArgs l) =>
             {
-                if (m_iModus == 8)
+                if (m_iModus == 18)
                 {
                     StundenErfassungCalcAndDisplayTagesSumme();
                 }
