@@ -1,5 +1,6 @@
-// Stand-in for Android's views and widgets: not Android itself. They keep their state (text,
-// visibility, focus, colours, adapters) and the device shows them as text; nothing is drawn.
+// Stand-in for Android's views and widgets and for the camera scanner library (ZXing.Mobile): not
+// Android itself. Views keep their state (text, visibility, focus, colours, adapters) and the
+// device shows them as text; nothing is drawn. The scanned text comes from the user.
 using System;
 using System.Collections.Generic;
 using System.Linq;
