@@ -27,6 +27,7 @@ namespace AndroidStub
         readonly List<string> m_Notices = new List<string>();
         Dictionary<string, string> m_Strings;
         ScanRequest m_Scan;
+        Type m_Resource;
 
         public Device(string folder, Assembly app)
         {
@@ -378,7 +379,8 @@ namespace AndroidStub
 
         Type ResourceClass(string kind)
         {
-            return App.GetTypes().FirstOrDefault(t => t.Name == "Resource" && !t.IsNested)?.GetNestedType(kind);
+            m_Resource = m_Resource ?? App.GetTypes().FirstOrDefault(t => t.Name == "Resource" && !t.IsNested);
+            return m_Resource?.GetNestedType(kind);
         }
 
         internal string ResourceName(string kind, int id)

@@ -35,7 +35,7 @@ namespace MisaRen.Tests
             Assert.Equal(new[] { "AB", "UB" }, handheld.Protokoll().Select(r => Feld(r, "BDEVorgang")));
             Assert.Equal(new[] { "MA02", "A100", "1", "UREI" }, new[] { "Mitarbeiter", "Auftrag", "Position", "Arbeitsart" }.Select(f => Feld(handheld.Protokoll()[1], f)));
             Assert.True(File.Exists(Path.ChangeExtension(handheld.Export, ".bak")));
-            var lru = XDocument.Load(Path.Combine(handheld.DataDir, "MisaRenLRU" + handheld.Device.AndroidId + ".xml")).Root;
+            var lru = XDocument.Load(handheld.Lru).Root;
             Assert.Equal(new[] { "MA02", "MA01" }, lru.Elements("Mitarbeiter").Select(m => Feld(m, "Kurzzeichen")));
             Assert.Equal(new[] { "UB", "AB" }, lru.Elements("BDEProtokoll").Select(m => Feld(m, "BDEVorgang")));
         }
@@ -155,7 +155,7 @@ namespace MisaRen.Tests
             foreach (int zeile in new[] { 0, 2, 1 })
                 handheld.Do("tap ButtonKommt", "pick " + zeile, "tap buttonspeichern");
 
-            var lru = XDocument.Load(Path.Combine(handheld.DataDir, "MisaRenLRU" + handheld.Device.AndroidId + ".xml")).Root;
+            var lru = XDocument.Load(handheld.Lru).Root;
             Assert.Equal(new[] { "MA01", "MA02" }, lru.Elements("Mitarbeiter").Select(m => Feld(m, "Kurzzeichen")));
             Assert.Equal(new[] { "MA01", "MA02" }, lru.Elements("BDEProtokoll").Select(m => Feld(m, "Mitarbeiter")));
             Assert.Equal(3, handheld.Protokoll().Length);

@@ -50,6 +50,7 @@ namespace MisaRen.Tests
         public string DataDir { get; }
         public string SyncDir => Path.Combine(DataDir, "sync");
         public string Export => Path.Combine(DataDir, "MisaRenExport" + Device.AndroidId + ".xml");
+        public string Lru => Path.Combine(DataDir, "MisaRenLRU" + Device.AndroidId + ".xml");
 
         /// <summary>
         /// A settings file with one Systemdaten row a pair.
