@@ -66,9 +66,10 @@ namespace MisaRen
         protected override void OnResume()
         {
             base.OnResume();
+            // An early return in OnCreate leaves gridView null; the screen then stays empty.
+            if (gridView == null) return;
             DataTableGridAdapter adapter = new DataTableGridAdapter(this, dataTable);
-            // The column count must match the adapter's modulo or the cells shift. OnResume needs
-            // gridView set, which an early return in OnCreate leaves null.
+            // The column count must match the adapter's modulo or the cells shift.
             gridView.SetNumColumns(dataTable.Columns.Count);
             gridView.Adapter = adapter;
         }

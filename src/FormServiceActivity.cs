@@ -88,10 +88,10 @@ namespace MisaRen
             Button buttonEinstellungenBearbeiten = FindViewById<Button>(Resource.Id.buttonEinstellungenBearbeiten);
             if (((MainApp)Application).m_PDABase.GetEinstellungBool("BDE MENUE EINSTELLUNGEN BEARBEITEN", true))
             {
-                buttonEinstellungenBearbeiten.Click += delegate {
+                buttonEinstellungenBearbeiten.Click += async delegate {
                     Prompt prompt = new Prompt();
                     prompt.sprompt("Für Bearbeiten der Einstellungen wird ein Passwort benötigt", "Passwort ?", this, Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationPassword);
-                    if (prompt.GetSResult() == "0815")
+                    if (await prompt.GetSResult() == "0815")
                         MessageBox.Show("OK");
                     else
                         MessageBox.Show("FalschesPW");

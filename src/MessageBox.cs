@@ -1,6 +1,7 @@
 using System;
 using Android.Widget;
 using Android.Content;
+using System.Threading.Tasks;
 
 namespace MisaRen
 {
@@ -17,25 +18,24 @@ namespace MisaRen
         }
 
         /// <summary>
-        /// The dialog is shown without blocking. The value returned is the one held when Show
-        /// returns.
+        /// The dialog is shown without blocking. The task returned ends with the user's answer.
         /// </summary>
-        public static bool bprompt(string msgtext, Android.Content.Context context)
+        public static Task<bool> bprompt(string msgtext, Android.Content.Context context)
         {
-            bool result = false;
+            var result = new TaskCompletionSource<bool>();
             var alert = new Android.App.AlertDialog.Builder(context);
             alert.SetMessage(msgtext);
             alert.SetPositiveButton(Resource.String.okay, delegate
             {
-                result = true;
+                result.SetResult(true);
             });
             alert.SetNegativeButton(Resource.String.cancel, delegate
             {
-                result = false;
+                result.SetResult(false);
             });
             Android.App.Dialog dialog = alert.Create();
             dialog.Show();
-            return result;
+            return result.Task;
         }
     }
 }

@@ -4,6 +4,7 @@ using Android.Views;
 using Android.Content;
 using Android.App;
 using Android.Text;
+using System.Threading.Tasks;
 
 namespace MisaRen
 {
@@ -13,13 +14,13 @@ namespace MisaRen
     /// </summary>
     public class Prompt
     {
-        bool Fertig = false;
+        TaskCompletionSource<bool> Fertig = new TaskCompletionSource<bool>();
         bool bResult;
         string sResult;
 
-        public bool bprompt(string msgtext, string Title, Android.Content.Context context)
+        public async Task<bool> bprompt(string msgtext, string Title, Android.Content.Context context)
         {
-            Fertig = false;
+            Fertig = new TaskCompletionSource<bool>();
             bResult = false;
             var alert = new Android.App.AlertDialog.Builder(context);
             alert.SetMessage(msgtext);
@@ -27,37 +28,40 @@ namespace MisaRen
             alert.SetPositiveButton(Resource.String.okay, delegate
             {
                 bResult = true;
+                Fertig.SetResult(true);
             });
             alert.SetNegativeButton(Resource.String.cancel, delegate
             {
                 bResult = false;
+                Fertig.SetResult(true);
             });
             Dialog dialog = alert.Create();
             dialog.Show();
-            // This waits in a loop until Fertig becomes true. Fertig is reset to false at the
-            // start of each call.
-            do { } while (!Fertig);
+            // This waits, without blocking the UI thread, until a button has set Fertig. Fertig is
+            // made new at the start of each call.
+            await Fertig.Task;
             return bResult;
         }
 
         public string sprompt(string msgtext, string Title, Android.Content.Context context, InputTypes InputType = InputTypes.ClassText)
         {
-            Fertig = false;
+            Fertig = new TaskCompletionSource<bool>();
             sResult = "";
             var alert = new Android.App.AlertDialog.Builder(context);
             alert.SetMessage(msgtext);
             alert.SetTitle(Title);
             EditText inputedit = new EditText(context);
-            // The input is masked as a password field whatever InputType is passed.
-            inputedit.InputType = InputTypes.ClassText | InputTypes.TextVariationPassword;
+            inputedit.InputType = InputType;
             alert.SetView(inputedit);
             alert.SetPositiveButton(Resource.String.ok, delegate
             {
                 sResult = inputedit.Text;
+                Fertig.SetResult(true);
             });
             alert.SetNegativeButton(Resource.String.abbrechen, delegate
             {
                 sResult = "";
+                Fertig.SetResult(true);
             });
             Dialog dialog = alert.Create();
             dialog.Show();
@@ -66,9 +70,9 @@ namespace MisaRen
             return sResult;
         }
 
-        public string GetSResult()
+        public async Task<string> GetSResult()
         {
-            do { } while (!Fertig);
+            await Fertig.Task;
             return sResult;
         }
     }

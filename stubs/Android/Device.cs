@@ -138,7 +138,8 @@ namespace AndroidStub
                         view.PerformClick();
                     break;
                 case "type":
-                    if (!(Top?.m_Focus is EditText edit))
+                    View input = Dialogs.Count > 0 ? (TopDialog() as AlertDialog)?.m_View : null;
+                    if (!((input != null ? View.Walk(input).OfType<EditText>().FirstOrDefault() : Top?.m_Focus) is EditText edit))
                         throw new ArgumentException("Kein Eingabefeld hat den Fokus");
                     edit.Text = arg;
                     break;

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace MisaRen.Tests
@@ -86,6 +87,28 @@ namespace MisaRen.Tests
             Assert.Contains("== Datei Mitarbeiter\n", screen);
             Assert.Contains("[gridView] GridView: \n    0: Kurzzeichen | Name\n    1: MA01 | Müller\n    2: MA02 | Schmidt\n", screen);
             Assert.EndsWith("    2: MA02 | Schmidt\n    3:  | \n", handheld.Do("tap textNeuerDatensatz"));
+            Assert.Equal("== Datei Beispiel\n", handheld.Do("back", "start FormDataGridActivity --es DataSet PDAData --es TableName Keine"));
+        }
+
+        [Fact]
+        public void PasswordAndYesNoDialogsHandOnTheAnswerOnceGiven()
+        {
+            var handheld = new Handheld();
+            handheld.Start();
+            var prompt = new Prompt();
+            prompt.sprompt("Für Bearbeiten der Einstellungen wird ein Passwort benötigt", "Passwort ?", Android.App.Application.Context);
+            Task<string> passwort = prompt.GetSResult();
+            Assert.False(passwort.IsCompleted);
+            handheld.Do("type 0815", "ok");
+            Assert.Equal("0815", passwort.Result);
+
+            Task<bool> frage = prompt.bprompt("Weiter ?", "Frage", Android.App.Application.Context);
+            handheld.Do("ok");
+            Assert.True(frage.Result);
+            Task<bool> loeschen = MessageBox.bprompt("Löschen ?", Android.App.Application.Context);
+            Assert.False(loeschen.IsCompleted);
+            handheld.Do("ok");
+            Assert.True(loeschen.Result);
         }
 
         [Fact]
