@@ -773,7 +773,7 @@ namespace MisaRen
 
         /// <summary>
         /// Opens a date dialog starting at the field's date, or at today when the field is empty.
-        /// The field text must parse as a date in the current culture, or Parse throws.
+        /// Text that is no date in the current culture also starts it at today.
         /// </summary>
         private void DoDatePicker(string FeldName, EditText edit)
         {
@@ -782,7 +782,7 @@ namespace MisaRen
             System.DateTime dt;
             if (edit.Length() > 0)
             {
-                dt = System.DateTime.Parse(edit.Text);
+                if (!System.DateTime.TryParse(edit.Text, out dt)) dt = System.DateTime.Today;
             }
             else
             {
@@ -817,10 +817,10 @@ namespace MisaRen
                 int iPos = edit.Text.IndexOfAny(new Char[] { '.', ':' });
                 if (iPos >= 0)
                 {
-                    // A value such as "07:30" gives hour 7 and minute 30. A non-numeric part makes
-                    // Convert throw.
-                    iHour = System.Convert.ToInt32(edit.Text.Substring(0, iPos));
-                    iMinute = System.Convert.ToInt32(edit.Text.Substring(iPos + 1, edit.Text.Length - iPos - 1));
+                    // A value such as "07:30" gives hour 7 and minute 30. A part that is no number
+                    // gives 0.
+                    int.TryParse(edit.Text.Substring(0, iPos), out iHour);
+                    int.TryParse(edit.Text.Substring(iPos + 1, edit.Text.Length - iPos - 1), out iMinute);
                 }
             }
             else
@@ -1334,7 +1334,17 @@ namespace MisaRen
                     return false;
                 }
                 // Only the date is compared, against the current time, so today is always allowed.
-                System.DateTime dtArbeitDatum = System.DateTime.Parse(editTextDatum.Text);
+                System.DateTime dtArbeitDatum;
+                try
+                {
+                    dtArbeitDatum = System.DateTime.Parse(editTextDatum.Text);
+                }
+                catch (FormatException)
+                {
+                    MessageBox.Show(pdabase.GetCustomText("Ungültiges Arbeits-Datum"));
+                    editTextDatum.RequestFocus();
+                    return false;
+                }
                 System.DateTime dtJetzt = System.DateTime.Now;
                 if (dtArbeitDatum > dtJetzt)
                 {
@@ -1437,9 +1447,17 @@ namespace MisaRen
                     // negative and is rejected below.
                     System.TimeSpan tsDauer = dtEnde.Subtract(dtBeginn);
                     double dPause = 0;
-                    // The break is in decimal hours with '.', e.g. "0.5" means 30 minutes. Text
-                    // that cannot be parsed throws here instead of showing a message.
-                    if (editTextPauseStunden.Text.Length > 0) dPause = Double.Parse(editTextPauseStunden.Text, CultureInfo.InvariantCulture);
+                    // The break is in decimal hours with '.', e.g. "0.5" means 30 minutes.
+                    try
+                    {
+                        if (editTextPauseStunden.Text.Length > 0) dPause = Double.Parse(editTextPauseStunden.Text, CultureInfo.InvariantCulture);
+                    }
+                    catch (FormatException)
+                    {
+                        MessageBox.Show(pdabase.GetCustomText("Ungültige Angabe in Feld Pause"));
+                        editTextPauseStunden.RequestFocus();
+                        return false;
+                    }
                     if (dPause < 0)
                     {
                         MessageBox.Show(pdabase.GetCustomText("Pause darf nicht negativ sein"));
@@ -1527,7 +1545,7 @@ namespace MisaRen
             // ':' is removed when it is at index 5.
             if ((Uhrzeit.Length > 5) && (Uhrzeit[5] == ':')) Uhrzeit = Uhrzeit.Remove(5, 1);
             Uhrzeit = Uhrzeit.Replace(':', '.');
-            Uhrzeit.PadLeft(7, '0');
+            Uhrzeit = Uhrzeit.PadLeft(7, '0');
             drBDEProtokoll[pdabase.GetCustomTableFieldName("BDEProtokoll", "Uhrzeit")] = Uhrzeit;
 
             if (m_iModus != 13)  // Neuer Vorgang

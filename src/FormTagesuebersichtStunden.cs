@@ -122,6 +122,8 @@ namespace MisaRen
         {   
             this.context = context;
             dstable = dataset.Tables[TableName];
+            // Made before the column checks, so an early return leaves an empty list.
+            PositionRowNumbers = new ArrayList();
 
             // The display format defaults to 2. Format 1 shows raw codes; 2 and 3 add looked-up
             // names; 3 also uses the custom row layout.
@@ -158,7 +160,6 @@ namespace MisaRen
             if (colnrMinuten < 0)
                 return;
 
-            PositionRowNumbers = new ArrayList();
             if (dstable != null)
             {
                 int i;

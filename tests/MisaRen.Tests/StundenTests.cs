@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
@@ -98,11 +99,13 @@ namespace MisaRen.Tests
             var steps = new (string[] eingaben, string toast)[]
             {
                 (new[] { "tap editTextDatum", "type " }, "Kein Arbeits-Datum angegeben"),
+                (new[] { "type 31.02.2026" }, "Ungültiges Arbeits-Datum"),
                 (new[] { "type " + DateTime.Today.AddDays(1).ToString("dd.MM.yyyy") }, "Erfassung für in Zukunft liegendes Datum nicht erlaubt"),
                 (new[] { "type " + Heute }, "Keine Beginn-Uhrzeit angegeben"),
                 (new[] { "tap editTextUhrzeitBeginn", "type 8" }, "Keine Ende-Uhrzeit angegeben"),
                 (new[] { "tap editTextUhrzeitEnde", "type 7" }, "Ende-Uhrzeit muss vor Beginn-Uhrzeit liegen"),
-                (new[] { "tap editTextUhrzeitEnde", "type 9", "tap editTextPauseStunden", "type -1" }, "Pause darf nicht negativ sein"),
+                (new[] { "tap editTextUhrzeitEnde", "type 9", "tap editTextPauseStunden", "type x" }, "Ungültige Angabe in Feld Pause"),
+                (new[] { "type -1" }, "Pause darf nicht negativ sein"),
                 (new[] { "type 2" }, "Beginn/Ende-Uhrzeit ./. Pause darf nicht negativ sein"),
             };
             foreach (var (eingaben, toast) in steps)
@@ -114,6 +117,15 @@ namespace MisaRen.Tests
             string screen = handheld.Do("tap editTextUhrzeitBeginn", "type 7.3", "tap editTextUhrzeitEnde");
             Assert.Contains("[editTextUhrzeitBeginn] EditText: 07:30\n", screen);
             Assert.Contains("[editTextUhrzeitEnde] EditText: 09:00\n", screen);
+
+            var picker = new Handheld(Handheld.Einstellungen("STUNDEN-ERFASSUNG MIT VORAUSWAHL MA/DATUM", "N", "MA AUTO F8", "N", "AU AUTO F8", "N", "AP AUTO F8", "N", "AA AUTO F8", "N"));
+            picker.Start();
+            screen = picker.Do("tap ButtonStundenErfassung", "type MA01", "tap editTextAU", "type A100", "tap editTextAA", "type MON",
+                "tap editTextDatum", "back", "type 31.02.2026", "tap buttonspeichern", "tap buttonDatum");
+            Assert.Equal("Ungültiges Arbeits-Datum", picker.Device.Toasts.Last());
+            Assert.Contains("-- DatePickerDialog: Datum\n   " + D(Heute) + "\n", screen);
+            screen = picker.Do("back", "tap editTextUhrzeitBeginn", "back", "type 7:", "tap buttonUhrzeitBeginn");
+            Assert.Contains("-- TimePickerDialog: Beginn Uhrzeit\n   7:00\n", screen);
 
             var minuten = new Handheld(Handheld.Einstellungen("STUNDEN-ERFASSUNG MIT VORAUSWAHL MA/DATUM", "N", "STUNDEN-ERFASSUNG STUNDEN MINUTEN", "J", "MA AUTO F8", "N",
                 "AU AUTO F8", "N", "AA AUTO F8", "N", "DATUM PICKER AKTIV", "N"));
@@ -172,6 +184,15 @@ namespace MisaRen.Tests
             format3.Start();
             screen = format3.Do("tap ButtonStundenErfassung", "pick 0", "tap buttonVorauswahlDlgTagesuebersicht");
             Assert.Contains("0: Auftrag: A100, Halle / Kunde: K1 / Arbeitsart: MON, Montage / Uhrzeit: 07.00 - 08.00 / Stunden: 1,00\n", screen);
+
+            var umbenannt = new Handheld();
+            File.WriteAllText(Path.Combine(umbenannt.DataDir, "MisaRenTranslations.xml"),
+                "<MisaRen>" + Handheld.Zeile("PCBDEWinTableField", "Standard", "BDEProtokoll.Kunde", "Custom", "Kundennummer") + "</MisaRen>");
+            umbenannt.Erfassungsdaten(S("MA01", Heute, "07.00", "08.00", "1", "0"));
+            umbenannt.Start();
+            screen = umbenannt.Do("tap ButtonStundenErfassung", "pick 0", "tap buttonVorauswahlDlgTagesuebersicht");
+            Assert.StartsWith("== BDE", screen);
+            Assert.Contains("Toast: Keine Einträge vorhanden", screen);
         }
     }
 }
