@@ -44,8 +44,8 @@ namespace MisaRen
         /// </summary>
         public PDABase(bool BDEMode, string DeviceId)
         {
-            SetPDADir(BDEMode);
             DeviceID = DeviceId;
+            SetPDADir(BDEMode);
             EinstellungenLesen();
         }
 
@@ -145,14 +145,16 @@ namespace MisaRen
 
             if (File.Exists(PDADir + PDAFileNamePrefix + "Data.xml"))
             {
-                XmlTextReader xmlreader = new XmlTextReader(PDADir + PDAFileNamePrefix + "Data.xml");
-                // A null resolver stops the reader from fetching external DTDs or entities
-                // referenced in the file.
-                xmlreader.XmlResolver = null;
-                m_dsPDAData.ReadXml(xmlreader);
-                xmlreader.Close();
-                // This records the last access time, not the last write time, of Data.xml.
-                m_PDADataTimeStamp = File.GetLastAccessTime(PDADir + PDAFileNamePrefix + "Data.xml");
+                using (XmlTextReader xmlreader = new XmlTextReader(PDADir + PDAFileNamePrefix + "Data.xml"))
+                {
+                    // A null resolver stops the reader from fetching external DTDs or entities
+                    // referenced in the file.
+                    xmlreader.XmlResolver = null;
+                    m_dsPDAData.ReadXml(xmlreader);
+                    xmlreader.Close();
+                }
+                // This records the last write time of Data.xml.
+                m_PDADataTimeStamp = File.GetLastWriteTime(PDADir + PDAFileNamePrefix + "Data.xml");
             }
             else
             { MessageBox.Show("Keine Stamm-Datei \"" + PDADir + PDAFileNamePrefix + "Data.xml\" auf PDA vorhanden"); };
@@ -163,10 +165,12 @@ namespace MisaRen
                 DataSet importset = new System.Data.DataSet();
                 importset.ReadXmlSchema(PDADir + PDAFileNamePrefix + ".xsd");
 
-                XmlTextReader xmlreader = new XmlTextReader(PDADir + PDAFileNamePrefix + "Import.xml");
-                xmlreader.XmlResolver = null;
-                importset.ReadXml(xmlreader);
-                xmlreader.Close();
+                using (XmlTextReader xmlreader = new XmlTextReader(PDADir + PDAFileNamePrefix + "Import.xml"))
+                {
+                    xmlreader.XmlResolver = null;
+                    importset.ReadXml(xmlreader);
+                    xmlreader.Close();
+                }
 
                 // Imported rows are appended, not merged. Duplicates of existing rows are kept,
                 // and every imported table must exist in the master schema, or an exception is
@@ -219,10 +223,12 @@ namespace MisaRen
             m_dsPDAExport.Clear();
             if (File.Exists(PDADir + PDAFileNamePrefix + "Export" + DeviceID + ".xml"))
             {
-                XmlTextReader xmlreader = new XmlTextReader(PDADir + PDAFileNamePrefix + "Export" + DeviceID + ".xml");
-                xmlreader.XmlResolver = null;
-                m_dsPDAExport.ReadXml(xmlreader);
-                xmlreader.Close();
+                using (XmlTextReader xmlreader = new XmlTextReader(PDADir + PDAFileNamePrefix + "Export" + DeviceID + ".xml"))
+                {
+                    xmlreader.XmlResolver = null;
+                    m_dsPDAExport.ReadXml(xmlreader);
+                    xmlreader.Close();
+                }
             };
             return true;
         }
@@ -398,10 +404,12 @@ namespace MisaRen
                 var fileinfo = new FileInfo(LRUPfad);
                 if (fileinfo.Length > 0)
                 {
-                    XmlTextReader xmlreader = new XmlTextReader(LRUPfad);
-                    xmlreader.XmlResolver = null;
-                    m_dsLRU.ReadXml(xmlreader);
-                    xmlreader.Close();
+                    using (XmlTextReader xmlreader = new XmlTextReader(LRUPfad))
+                    {
+                        xmlreader.XmlResolver = null;
+                        m_dsLRU.ReadXml(xmlreader);
+                        xmlreader.Close();
+                    }
                 }
             };
             return true;
@@ -576,10 +584,12 @@ namespace MisaRen
             if (EinstellungenPfad != null)
             {
                 //Datensatz abhängig von DeviceID
-                XmlTextReader xmlreader = new XmlTextReader(EinstellungenPfad);
-                xmlreader.XmlResolver = null;
-                m_dsEinstellungen.ReadXml(xmlreader);
-                xmlreader.Close();
+                using (XmlTextReader xmlreader = new XmlTextReader(EinstellungenPfad))
+                {
+                    xmlreader.XmlResolver = null;
+                    m_dsEinstellungen.ReadXml(xmlreader);
+                    xmlreader.Close();
+                }
             };
 
             if (m_dsTranslations == null)
@@ -591,10 +601,12 @@ namespace MisaRen
             m_dsTranslations.Clear();
             if (File.Exists(PDADir + PDAFileNamePrefix + "Translations.xml"))
             {
-                XmlTextReader xmlreader = new XmlTextReader(PDADir + PDAFileNamePrefix + "Translations.xml");
-                xmlreader.XmlResolver = null;
-                m_dsTranslations.ReadXml(xmlreader);
-                xmlreader.Close();
+                using (XmlTextReader xmlreader = new XmlTextReader(PDADir + PDAFileNamePrefix + "Translations.xml"))
+                {
+                    xmlreader.XmlResolver = null;
+                    m_dsTranslations.ReadXml(xmlreader);
+                    xmlreader.Close();
+                }
             };
 
             return true;
