@@ -91,7 +91,7 @@ namespace MisaRen.Tests
         }
 
         [Fact]
-        public void PasswordAndYesNoDialogsHandOnTheAnswerOnceGiven()
+        public async Task PasswordAndYesNoDialogsHandOnTheAnswerOnceGiven()
         {
             var handheld = new Handheld();
             handheld.Start();
@@ -100,15 +100,15 @@ namespace MisaRen.Tests
             Task<string> passwort = prompt.GetSResult();
             Assert.False(passwort.IsCompleted);
             handheld.Do("type 0815", "ok");
-            Assert.Equal("0815", passwort.Result);
+            Assert.Equal("0815", await passwort);
 
             Task<bool> frage = prompt.bprompt("Weiter ?", "Frage", Android.App.Application.Context);
             handheld.Do("ok");
-            Assert.True(frage.Result);
+            Assert.True(await frage);
             Task<bool> loeschen = MessageBox.bprompt("Löschen ?", Android.App.Application.Context);
             Assert.False(loeschen.IsCompleted);
             handheld.Do("ok");
-            Assert.True(loeschen.Result);
+            Assert.True(await loeschen);
         }
 
         [Fact]
