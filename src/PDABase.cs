@@ -151,7 +151,6 @@ namespace MisaRen
                     // referenced in the file.
                     xmlreader.XmlResolver = null;
                     m_dsPDAData.ReadXml(xmlreader);
-                    xmlreader.Close();
                 }
                 // This records the last write time of Data.xml.
                 m_PDADataTimeStamp = File.GetLastWriteTime(PDADir + PDAFileNamePrefix + "Data.xml");
@@ -169,7 +168,6 @@ namespace MisaRen
                 {
                     xmlreader.XmlResolver = null;
                     importset.ReadXml(xmlreader);
-                    xmlreader.Close();
                 }
 
                 // Imported rows are appended, not merged. Duplicates of existing rows are kept,
@@ -227,7 +225,6 @@ namespace MisaRen
                 {
                     xmlreader.XmlResolver = null;
                     m_dsPDAExport.ReadXml(xmlreader);
-                    xmlreader.Close();
                 }
             };
             return true;
@@ -408,7 +405,6 @@ namespace MisaRen
                     {
                         xmlreader.XmlResolver = null;
                         m_dsLRU.ReadXml(xmlreader);
-                        xmlreader.Close();
                     }
                 }
             };
@@ -588,7 +584,6 @@ namespace MisaRen
                 {
                     xmlreader.XmlResolver = null;
                     m_dsEinstellungen.ReadXml(xmlreader);
-                    xmlreader.Close();
                 }
             };
 
@@ -605,7 +600,6 @@ namespace MisaRen
                 {
                     xmlreader.XmlResolver = null;
                     m_dsTranslations.ReadXml(xmlreader);
-                    xmlreader.Close();
                 }
             };
 
