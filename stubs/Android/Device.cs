@@ -139,7 +139,8 @@ namespace AndroidStub
                     break;
                 case "type":
                     View input = Dialogs.Count > 0 ? (TopDialog() as AlertDialog)?.m_View : null;
-                    if (!((input != null ? View.Walk(input).OfType<EditText>().FirstOrDefault() : Top?.m_Focus) is EditText edit))
+                    EditText edit = input != null ? View.Walk(input).OfType<EditText>().FirstOrDefault() : Top?.m_Focus as EditText;
+                    if (edit == null)
                         throw new ArgumentException("Kein Eingabefeld hat den Fokus");
                     edit.Text = arg;
                     break;
