@@ -167,7 +167,7 @@ namespace MisaRen
             }
 
             buttonSpeichern = FindViewById<Button>(Resource.Id.buttonspeichern);
-            buttonSpeichern.Click += (object e, EventArgs l) =>
+            buttonSpeichern.Click += (object sender, EventArgs e) =>
             {
                 if (ErfassungsDatenPruefen())
                 {
@@ -193,7 +193,7 @@ namespace MisaRen
             editTextDatum = FindViewById<EditText>(Resource.Id.editTextDatum);
 
             editTextMA = FindViewById<EditText>(Resource.Id.editTextMA);
-            editTextMA.TextChanged += (object e, Android.Text.TextChangedEventArgs l) =>
+            editTextMA.TextChanged += (object sender, Android.Text.TextChangedEventArgs e) =>
             {
                 if (m_iModus == 18)
                 {
@@ -241,32 +241,32 @@ namespace MisaRen
             if (pdabase.GetEinstellungString("MA FEST", "") == "" &&
                 pdabase.GetEinstellungBool("MA F8 ERLAUBT", true))
             {
-                ButtonMA.Click += (object e, EventArgs l) => DoF8("Mitarbeiter", editTextMA, "Auswahl Mitarbeiter");
+                ButtonMA.Click += (object sender, EventArgs e) => DoF8("Mitarbeiter", editTextMA, "Auswahl Mitarbeiter");
             }
             ButtonAU = FindViewById<Button>(Resource.Id.buttonAU);
             if (pdabase.GetEinstellungBool("AU F8 ERLAUBT", true))
             {
-                ButtonAU.Click += (object e, EventArgs l) => DoF8("Auftraege", editTextAU, "Auswahl Auftrag");
+                ButtonAU.Click += (object sender, EventArgs e) => DoF8("Auftraege", editTextAU, "Auswahl Auftrag");
             }
             ButtonAP = FindViewById<Button>(Resource.Id.buttonAP);
             if (pdabase.GetEinstellungBool("AP F8 ERLAUBT", true))
             {
-                ButtonAP.Click += (object e, EventArgs l) => DoF8("AuftrPos", editTextAP, "Auswahl Auftrags-Position");
+                ButtonAP.Click += (object sender, EventArgs e) => DoF8("AuftrPos", editTextAP, "Auswahl Auftrags-Position");
             }
             ButtonAA = FindViewById<Button>(Resource.Id.buttonAA);
             if (pdabase.GetEinstellungBool("AA F8 ERLAUBT", true))
             {
-                ButtonAA.Click += (object e, EventArgs l) => DoF8("Arbeitsarten", editTextAA, "Auswahl Arbeitsart");
+                ButtonAA.Click += (object sender, EventArgs e) => DoF8("Arbeitsarten", editTextAA, "Auswahl Arbeitsart");
             }
             ButtonText = FindViewById<Button>(Resource.Id.buttonText);
             if (pdabase.GetEinstellungBool("TEXT F8 ERLAUBT", true))
             {
-                ButtonText.Click += (object e, EventArgs l) => DoF8("Texte", editTextText, "Auswahl Text");
+                ButtonText.Click += (object sender, EventArgs e) => DoF8("Texte", editTextText, "Auswahl Text");
             }
             ButtonVorgang = FindViewById<Button>(Resource.Id.buttonvorgang);
             // Mode 13 picks a booking to edit. Mode 14 only shows the list and then closes this
             // screen; it does not wait for a result.
-            ButtonVorgang.Click += (object e, EventArgs l) =>
+            ButtonVorgang.Click += (object sender, EventArgs e) =>
             {
                 if (m_iModus == 13)
                 {
@@ -281,7 +281,7 @@ namespace MisaRen
             ButtonDatum = FindViewById<Button>(Resource.Id.buttonDatum);
             if (pdabase.GetEinstellungBool("DATUM PICKER AKTIV", true))
             {
-                ButtonDatum.Click += (object e, EventArgs l) => DoDatePicker("Datum", editTextDatum);
+                ButtonDatum.Click += (object sender, EventArgs e) => DoDatePicker("Datum", editTextDatum);
                 editTextDatum.FocusChange += (sender, focusChangeEventArgs) =>
                 {
                     if (focusChangeEventArgs.HasFocus) DoDatePicker("Datum", editTextDatum);
@@ -292,7 +292,7 @@ namespace MisaRen
             {
                 // The begin time is filled automatically before the time dialog opens, so the
                 // dialog starts at that time and not at the current time.
-                ButtonUhrzeitBeginn.Click += (object e, EventArgs l) =>
+                ButtonUhrzeitBeginn.Click += (object sender, EventArgs e) =>
                 {
                     if (pdabase.GetEinstellungBool("STUNDEN-ERFASSUNG UHRZEIT BEGINN AUTOMATISCH", true) && editTextUhrzeitBeginn.Text.Length == 0)
                     {
@@ -308,7 +308,7 @@ namespace MisaRen
             ButtonUhrzeitEnde = FindViewById<Button>(Resource.Id.buttonUhrzeitEnde);
             if (pdabase.GetEinstellungBool("UHRZEIT PICKER AKTIV", true))
             {
-                ButtonUhrzeitEnde.Click += (object e, EventArgs l) => DoTimePicker("Ende Uhrzeit", editTextUhrzeitEnde);
+                ButtonUhrzeitEnde.Click += (object sender, EventArgs e) => DoTimePicker("Ende Uhrzeit", editTextUhrzeitEnde);
                 editTextUhrzeitEnde.FocusChange += (sender, focusChangeEventArgs) =>
                 {
                     if (focusChangeEventArgs.HasFocus) DoTimePicker("Ende Uhrzeit", editTextUhrzeitEnde);
@@ -430,13 +430,13 @@ namespace MisaRen
                                                      new DatePickerChangeHandler(this));
 
             ButtonVorauswahlDlgSummeStunden = FindViewById<Button>(Resource.Id.buttonVorauswahlDlgSummeStunden);
-            ButtonVorauswahlDlgSummeStunden.Click += (object e, EventArgs l) =>
+            ButtonVorauswahlDlgSummeStunden.Click += (object sender, EventArgs e) =>
             {
                 StundenErfassungCalcAndDisplayTagesSumme();
             };
             editTextVorauswahlDlgSummeStunden = FindViewById<EditText>(Resource.Id.editTextVorauswahlDlgSummeStunden);
             ButtonVorauswahlDlgStundenErfassung = FindViewById<Button>(Resource.Id.buttonVorauswahlDlgStundenErfassung);
-            ButtonVorauswahlDlgStundenErfassung.Click += (object e, EventArgs l) =>
+            ButtonVorauswahlDlgStundenErfassung.Click += (object sender, EventArgs e) =>
             {
 
                 // Starts this same activity again in mode 8, passing the employee and date. The
@@ -448,7 +448,7 @@ namespace MisaRen
                 this.StartActivity(intent);
             };
             ButtonVorauswahlDlgTagesuebersicht = FindViewById<Button>(Resource.Id.buttonVorauswahlDlgTagesuebersicht);
-            ButtonVorauswahlDlgTagesuebersicht.Click += (object e, EventArgs l) =>
+            ButtonVorauswahlDlgTagesuebersicht.Click += (object sender, EventArgs e) =>
             {
                 Intent intent = new Intent(this, typeof(FormTagesuebersichtStunden));
                 // Only the code before the first comma is passed on, since the field may also hold
@@ -682,7 +682,7 @@ namespace MisaRen
             // target, because an order barcode fills the position itself.
             if (pdabase.GetEinstellungBool("BARCODE ERLAUBT", true))
             {
-                buttonBarcode.Click += (object e, EventArgs l) =>
+                buttonBarcode.Click += (object sender, EventArgs e) =>
                 {
                     if (LRUEdit != null)
                     {
