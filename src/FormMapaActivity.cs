@@ -992,7 +992,7 @@ namespace MisaRen
         {
             if (requestCode == 101)
             {
-                if ((int)resultCode == (int)Result.Ok)
+                if (resultCode == Result.Ok)
                 {
                     // For the booking list, the row index is stored first. Saving in mode 13
                     // copies that recent-entry row.
@@ -1026,7 +1026,7 @@ namespace MisaRen
             }
             else if (requestCode == 102)
             {
-                if (((int)resultCode == (int)Result.Ok) && (AktBarcodeEdit != null))
+                if ((resultCode == Result.Ok) && (AktBarcodeEdit != null))
                 {
                     AktBarcodeEdit.Text = data.GetStringExtra("Barcode");
 

@@ -35,9 +35,9 @@ namespace MisaRen
             // if binds to the empty test. An unknown name gives 0, which means no theme.
             var strTheme = ((MainApp)Application).m_PDABase.GetEinstellungString("THEME", "");
             if(strTheme.Length == 0)
-                if ((int)(Build.VERSION.SdkInt) >= 14)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.IceCreamSandwich)
                     ((MainApp)Application).m_Theme = Android.Resource.Style.ThemeDeviceDefault;
-                else if ((int)(Build.VERSION.SdkInt) >= 11)
+                else if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
                     ((MainApp)Application).m_Theme = Resource.Style.HoloValmetra;   
                 else
                     ((MainApp)Application).m_Theme = 0; //Vor SDK-Level 11 (Honeycomb) wurde Styles/Themes noch nicht voll unterstützt

@@ -38,7 +38,7 @@ namespace MisaRen
         /// </summary>
         public void SetOutfit(Activity activity)
         {
-            if((int)(Build.VERSION.SdkInt) >= 11) {
+            if(Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb) {
                 if(m_Theme != 0)
                     activity.SetTheme(m_Theme);
                 if(activity.ActionBar != null) {

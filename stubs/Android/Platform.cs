@@ -58,6 +58,8 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        Honeycomb = 11,
+        IceCreamSandwich = 14,
         Kitkat = 19
     }
 
