@@ -296,7 +296,7 @@ namespace MisaRen
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             View view = convertView;
-            int theme, themeDataTable, themeDataRow;
+            int theme;
 
             if (view == null)
             {

@@ -1355,16 +1355,16 @@ namespace MisaRen
 
                 if (m_StundenErfassung_StundenMinuten)
                 {
-                    double sStunden;
+                    double dStunden;
                     try
                     {
                         if (editTextStunden.Text != null && (editTextStunden.Text.Length > 0))
                         {
-                            sStunden = Double.Parse(editTextStunden.Text, CultureInfo.InvariantCulture);
+                            dStunden = Double.Parse(editTextStunden.Text, CultureInfo.InvariantCulture);
                         }
                         else
                         {
-                            sStunden = 0;
+                            dStunden = 0;
                         }
                     }
                     catch (Exception)
@@ -1393,10 +1393,10 @@ namespace MisaRen
                         return false;
                     }
 
-                    double sDauer = sStunden + dMinuten;
+                    double dDauer = dStunden + dMinuten;
                     // The total must be in (0, 24] hours. For example, 8 hours and 30 minutes give
                     // 8.5, which passes.
-                    if (sDauer <= 0 || sDauer > 24)
+                    if (dDauer <= 0 || dDauer > 24)
                     {
                         MessageBox.Show(pdabase.GetCustomText("Gesamtzeit aus Stunden und Minuten muss > 0  und <= 24 Std. sein"));
                         editTextStunden.RequestFocus();
