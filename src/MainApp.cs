@@ -43,9 +43,9 @@ namespace MisaRen
                     activity.SetTheme(m_Theme);
                 if(activity.ActionBar != null) {
                     if(m_Theme == Resource.Style.HoloValmetra) {
-                        var lp = new Android.Graphics.Drawables.BitmapDrawable(Android.Graphics.BitmapFactory.DecodeResource(Resources, Resource.Drawable.Actionbar));
-                        lp.Gravity = Android.Views.GravityFlags.FillHorizontal | Android.Views.GravityFlags.Bottom;
-                        activity.ActionBar.SetBackgroundDrawable(lp);
+                        var background = new Android.Graphics.Drawables.BitmapDrawable(Android.Graphics.BitmapFactory.DecodeResource(Resources, Resource.Drawable.Actionbar));
+                        background.Gravity = Android.Views.GravityFlags.FillHorizontal | Android.Views.GravityFlags.Bottom;
+                        activity.ActionBar.SetBackgroundDrawable(background);
                     }
                 }
             }
