@@ -91,7 +91,6 @@ namespace MisaRen
                     RunOnUiThread(() =>
                     {
                         Toast.MakeText(this, "Kein "+FeldName+"-Barcode (" +Barcode+ ")", ToastLength.Long).Show();
-                        return;
                     });
                     // Returning false makes DoScan open the scanner again after the wrong-prefix
                     // toast.
